@@ -255,3 +255,90 @@ public class TestMovement : MonoBehaviour {
 		}
 	}
 }
+
+public class SlugMovement : MonoBehaviour {
+	
+	[System.Serializable]
+	public struct SlugState {
+		public BonePath path;
+		public float[] pathPositions;
+		public SlimeManager.SlimeData lastSlime;
+	}
+	
+	public GameObject[] bones;//head first
+	public float upCorrection;
+	public float CurrentSteer;//degrees that the head turns at its next new point
+	
+	private BoneChain chain;
+	private BonePath path = new BonePath();
+	private Vector3 upVec = Vector3.up;
+	
+	private Animator _animator;
+	public Animator animator {
+		get {
+			if(_animator == null)
+				_animator = GetComponentInChildren<Animator>();
+			return _animator;
+		}
+	}
+	
+	public SlugState state {
+		get {
+			SlugState s;
+			s.path = path;
+			s.pathPositions = chain.pathPositions;
+			s.lastSlime = SlimeManager.Instance.lastSlime;
+			return s;
+		}
+		set {
+			path = value.path;
+			chain.pathPositions = value.pathPositions;
+			chain.ApplyBonesToPath(path);
+			SlimeManager.Instance.lastSlime = value.lastSlime;
+		}
+	}
+	
+	void Start () {
+		chain = new BoneChain(bones);
+		for(int i = bones.Length - 1; i >= 0; i--)
+			path.Add(new BonePosition(bones[i].transform.position, bones[i].transform.rotation));
+	}
+	
+	/// <summary>
+	/// Stretch the head forward along the ground while the body holds,
+	/// no further ahead of the tail than the path remembers.
+	/// </summary>
+	public void Escalate(float delta){
+		chain.MoveTip(Mathf.Min(delta, chain.pathPositions[bones.Length - 1] + path.positions.Length - 2 - chain.tipPathPositions));
+		while(chain.tipPathPositions > path.length - 1)
+			AddPathPoint();
+		chain.ApplyBonesToPath(path);
+	}
+	
+	/// <summary>
+	/// Draw the stretched body together: behind the held head, or the head back toward the body.
+	/// </summary>
+	public void Contract(float delta, bool holdHead){
+		if(holdHead)
+			chain.RelaxPositions(delta);
+		else
+			chain.ForwardRelexPositions(delta);
+		chain.ApplyBonesToPath(path);
+	}
+	
+	void AddPathPoint(){
+		BonePosition next = path.tip;
+		Quaternion steer = Quaternion.AngleAxis(CurrentSteer, upVec);
+		Ray down = new Ray(next.position + upCorrection * upVec + steer * (next.position - path[path.length - 2].position), -upVec);
+		RaycastHit hit;
+		Physics.Raycast(down, out hit);
+		if(hit.collider != null){
+			next.position = hit.point;
+			upVec = hit.normal;
+		}
+		next.rotation = steer * next.rotation;
+		path.Add(next);
+		CurrentSteer = 0;
+		SlimeManager.Instance.SlimeAt(next.position, upVec);
+	}
+}
