@@ -28,7 +28,8 @@ namespace UnityEngine {
 			obj.destroyed = true;
 		}
 
-		public static T FindObjectOfType<T>() where T : Component => PlayerLoop.Components<T>().FirstOrDefault();
+		public static T FindObjectOfType<T>() where T : Component => FindObjectsOfType<T>().FirstOrDefault();
+		public static T[] FindObjectsOfType<T>() where T : Component => PlayerLoop.Components<T>().ToArray();
 
 		/// <summary>A copy of the object with its components and children, placed as asked.</summary>
 		public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation, Transform parent = null) {

@@ -9,6 +9,7 @@ public class NetworkClient : MonoBehaviour
     private SlugMovement _slugMovement;
 
     public int port = 5000;
+    public string ip = "255.255.255.255";
 
     private IPEndPoint endPoint;
     private Socket sock;
@@ -28,7 +29,7 @@ public class NetworkClient : MonoBehaviour
     void Start()
     {
         client = new UdpClient();
-        endPoint = new IPEndPoint(IPAddress.Broadcast, port);
+        endPoint = new IPEndPoint(IPAddress.Parse(ip), port);
         Debug.Log(endPoint.Port);
     }
     // Update is called once per frame
