@@ -89,14 +89,15 @@ public class ExampleTests : SceneTest {
 		Program.Boot("client");
 		Program.Run("90 S D");
 		Program.Run("30 W");
-		string status = "", before = null;
-		for (int i = 0; i < 40 && status != before; i++) {
-			Thread.Sleep(50);
-			before = status;
-			status = ((string)display.Call("example", "Program", "Run", "1")).Split(" | ", 2)[1];
+		string status = null, server = null;
+		for (int i = 0; i < 100 && server != Where(); i++) {
+			Program.Run("1");
+			Thread.Sleep(20);
+			status = (string)display.Call("example", "Program", "Run", "1");
+			server = (string)display.Call("tests", nameof(ExampleTests), nameof(Where));
 		}
 		Assert.Matches("info packages [1-9]", status);
-		Assert.Equal(Where(), display.Call("tests", nameof(ExampleTests), nameof(Where)));
+		Assert.Equal(Where(), server);
 	}
 
 	[Fact]
