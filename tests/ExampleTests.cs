@@ -101,6 +101,39 @@ public class ExampleTests : SceneTest {
 	}
 
 	[Fact]
+	public void KeysWalkTheSlugAStepAtATime() {
+		Program.Boot("keyboard");
+		Program.Run("1");
+		SlugMove move = Object.FindObjectOfType<SlugMove>();
+		Transform head = move.bones[0].transform;
+		Vector3 Step(string held) {
+			Vector3 from = head.position;
+			Program.Run("20 W " + held);
+			Program.Run("60 S");
+			return (head.position - from) / move.stepSpeed;
+		}
+		int objects = Object.FindObjectsOfType<Transform>().Length;
+		Vector3 straight = Step("");
+		Assert.Equal(1, straight.magnitude, 3);
+		Assert.Equal(0, head.position.y, 3);
+		Assert.True(Object.FindObjectsOfType<Transform>().Length > objects, "no slime");
+		Vector3 left = Step("A"), right = Step("D");
+		Assert.True(Vector3.Cross(straight, left).y < -0.2f && Vector3.Cross(left, right).y > 0.2f, $"{straight} {left} {right}");
+		Program.Run("Space");
+		Assert.Equal(move.GetComponent<KeyboardInput>().SoundAnim, move.GetComponentInChildren<Animator>().state);
+		Program.Run("Escape");
+		Assert.True(Application.quitRequested);
+	}
+
+	[Fact]
+	public void SitUpSaysHelloWithinHelloMax() {
+		Program.Boot("situp");
+		SitUp sitUp = Object.FindObjectOfType<SitUp>();
+		Program.Run((int)(sitUp.helloMax * 60) + 2 + "");
+		Assert.Equal(sitUp.HelloAnim, sitUp.anim.state);
+	}
+
+	[Fact]
 	public void EscapeEndsTheRunAndUnknownWordsRunNothing() {
 		Program.Boot("client");
 		float time = Time.time;

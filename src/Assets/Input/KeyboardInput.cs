@@ -38,6 +38,11 @@ public class KeyboardInput : MonoBehaviour
     {
 
 
+            if (Input.GetKeyDown(ForwardKey))
+            {
+                move.Move(Input.GetKey(LeftKey), Input.GetKey(RightKey));
+            }
+
             if (Input.GetKey(PullKey))
             {
                 move.Pull(Time.deltaTime);

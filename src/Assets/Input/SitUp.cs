@@ -87,6 +87,7 @@ public class SitUp : MonoBehaviour
         {
             StartCoroutine(EvaluateData());
         }
+        StartCoroutine(SayHello());
     }
 
     Animator _anim;
