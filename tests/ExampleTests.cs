@@ -37,11 +37,13 @@ public class ExampleTests : SceneTest {
 	[Fact]
 	public void SitUpsStretchAndDrawUpTheClientsSlug() {
 		Program.Boot("client");
-		Transform head = Object.FindObjectOfType<SlugMovement>().bones[0].transform;
+		SlugMovement slug = Object.FindObjectOfType<SlugMovement>();
+		Transform head = slug.bones[0].transform;
 		Program.Run("30 " + Rest);
 		Program.Run("30 " + Up);
-		Program.Run("90 " + Rest);
+		Program.Run("90 accel=-0.5,-0.8,0.6");
 		Assert.True(head.position.z > 0.2f, "head at " + head.position);
+		Assert.True(slug.CurrentSteer < 0, "leaning left steers " + slug.CurrentSteer);
 	}
 
 	[Fact]
@@ -58,7 +60,7 @@ public class ExampleTests : SceneTest {
 		Program.Run("Space");
 		Assert.Contains("Greet", slug.animator.triggers);
 		Program.Run("10 Mouse0 mouse=4,2");
-		Near(new Vector3(28, 4, 0), test.CameraPivot.localRotation.eulerAngles);
+		Near(new Vector3(24, 8, 0), test.CameraPivot.localRotation.eulerAngles);
 		Program.Run("20 scroll=1");
 		Assert.Equal(test.minDist, test.CameraReference.localPosition.z);
 		Program.Run("40 scroll=-1");
@@ -98,6 +100,8 @@ public class ExampleTests : SceneTest {
 		}
 		Assert.Matches("info packages [1-9]", status);
 		Assert.Equal(Where(), server);
+		display.Call("UnityEngine", "UnityEngine.PlayerLoop", "Clear");
+		new UdpClient(5000).Dispose();
 	}
 
 	[Fact]
@@ -119,6 +123,11 @@ public class ExampleTests : SceneTest {
 		Assert.True(Object.FindObjectsOfType<Transform>().Length > objects, "no slime");
 		Vector3 left = Step("A"), right = Step("D");
 		Assert.True(Vector3.Cross(straight, left).y < -0.2f && Vector3.Cross(left, right).y > 0.2f, $"{straight} {left} {right}");
+		GameObject ground = Object.FindObjectOfType<Collider>().gameObject;
+		ground.SetActive(false);
+		Step("");
+		ground.SetActive(true);
+		Assert.Equal(1, Step("").magnitude, 3);
 		Program.Run("Space");
 		Assert.Equal(move.GetComponent<KeyboardInput>().SoundAnim, move.GetComponentInChildren<Animator>().state);
 		Program.Run("Escape");

@@ -201,7 +201,7 @@ public class SlugMove : MonoBehaviour {
 
     void FindNextPos(GameObject[] b, Vector3[] bAim, Quaternion[] bAimQ, out Vector3 newUpVec)
     {
-        newUpVec = Vector3.zero;
+        newUpVec = upVec;
         float remainingStepspeed = stepSpeed;
         Ray front = new Ray(b[0].transform.position, frontVec);
         RaycastHit hitFront;

@@ -214,8 +214,8 @@ public class TestMovement : MonoBehaviour {
 		dist = CameraReference.localPosition.z;
 		Debug.Log("DIST IS " + dist);
 		Vector3 rot = CameraPivot.localRotation.eulerAngles;
-		xRot = rot.x;
-		yRot = rot.y;
+		xRot = rot.y;
+		yRot = rot.x;
 		
 		lastMousePosition = Input.mousePosition;
 	}
@@ -251,7 +251,7 @@ public class TestMovement : MonoBehaviour {
 		if(Input.GetMouseButton(0)){
 			xRot += xSensitfity * mouseDelta.x;
 			yRot = Mathf.Clamp(yRot + ySensifity * mouseDelta.y, minYRot, maxYRot);
-			CameraPivot.localRotation = Quaternion.Euler(xRot, yRot, 0);
+			CameraPivot.localRotation = Quaternion.Euler(yRot, xRot, 0);
 		}
 	}
 }

@@ -12,12 +12,11 @@ public class WebCam : MonoBehaviour {
 			webcamTexture = new WebCamTexture();
 		
 		image.texture = webcamTexture;
+		if(!webcamTexture.isPlaying)
+			webcamTexture.Play();
 		float aspectRatio = webcamTexture.width / (float)webcamTexture.height;
 		Vector2 size = image.rectTransform.sizeDelta;
 		size.x = aspectRatio * size.y;
 		image.rectTransform.sizeDelta = size;
-		
-		if(!webcamTexture.isPlaying)
-			webcamTexture.Play();
 	}
 }

@@ -74,11 +74,11 @@ namespace UnityEngine {
 		public int width, height;
 	}
 
-	/// <summary>A camera of a fixed size that plays once asked.</summary>
+	/// <summary>A 640x480 camera that, as Unity's, reports 16x16 until it plays.</summary>
 	public class WebCamTexture : Texture {
 		public bool isPlaying { get; private set; }
-		public WebCamTexture() { width = 640; height = 480; }
-		public void Play() { isPlaying = true; }
+		public WebCamTexture() { width = height = 16; }
+		public void Play() { isPlaying = true; width = 640; height = 480; }
 	}
 
 	public class Camera : Component { }

@@ -15,13 +15,17 @@ namespace UnityEngine {
 
 		public static implicit operator bool(Object o) => o != null && !o.destroyed;
 
+		/// <summary>A destroyed object's awake behaviours get OnDestroy, as when Unity unloads a scene.</summary>
 		public static void Destroy(Object obj) {
 			if (obj is GameObject gameObject) {
 				gameObject.transform.parent = null;
 				foreach (Transform child in gameObject.transform.children.ToList())
 					Destroy(child.gameObject);
-				foreach (Component component in gameObject.components)
+				foreach (Component component in gameObject.components) {
+					if (component is MonoBehaviour behaviour && behaviour.awake && !behaviour.destroyed)
+						behaviour.Send("OnDestroy");
 					component.destroyed = true;
+				}
 				PlayerLoop.objects.Remove(gameObject);
 			} else if (obj is Component component)
 				component.gameObject.components.Remove(component);

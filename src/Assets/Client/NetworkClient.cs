@@ -29,6 +29,7 @@ public class NetworkClient : MonoBehaviour
     void Start()
     {
         client = new UdpClient();
+        client.EnableBroadcast = true;
         endPoint = new IPEndPoint(IPAddress.Parse(ip), port);
         Debug.Log(endPoint.Port);
     }

@@ -67,7 +67,7 @@ public class SitUpInput : MonoBehaviour
                         lastPullSideVal = LastAvg.x;
                         pushing = true;
                         pulling = false;
-                        if (lastPullSideVal > sideMoveThreshold)
+                        if (Mathf.Abs(lastPullSideVal) > sideMoveThreshold)
                         {
                             slugMovement.CurrentSteer += turnMultiplier * lastPullSideVal;
                         }

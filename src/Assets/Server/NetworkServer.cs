@@ -41,9 +41,21 @@ public class NetworkServer : MonoBehaviour {
     }
     void ReceiveData(System.IAsyncResult result)
     {
-        var buffer = client.EndReceive(result, ref EndPoint);
-        lastRecivedPackage = Encoding.UTF8.GetString(buffer);
-        packageCount += 1;
-        Recive();
+        try
+        {
+            var buffer = client.EndReceive(result, ref EndPoint);
+            lastRecivedPackage = Encoding.UTF8.GetString(buffer);
+            packageCount += 1;
+            Recive();
+        }
+        catch (System.ObjectDisposedException)
+        {
+            // the socket was closed at destroy
+        }
+    }
+
+    void OnDestroy()
+    {
+        client.Close();
     }
 }
