@@ -11,17 +11,17 @@ public class NetworkServer : MonoBehaviour {
     UdpClient client;
     IPEndPoint EndPoint;
     int packageCount;
-    int lastHandeldPackage;
-    string lastRecivedPackage = string.Empty;
+    int lastHandledPackage;
+    string lastReceivedPackage = string.Empty;
 
     // Update is called once per frame
     void Update () {
         DisplayInfo.Print("packages " + packageCount.ToString());
-        if (packageCount > lastHandeldPackage)
+        if (packageCount > lastHandledPackage)
         {
-            slugMovement.state = JsonUtility.FromJson<SlugMovement.SlugState>(lastRecivedPackage);
-            lastHandeldPackage = packageCount;
-            Debug.Log("Handeld package " + lastHandeldPackage);
+            slugMovement.state = JsonUtility.FromJson<SlugMovement.SlugState>(lastReceivedPackage);
+            lastHandledPackage = packageCount;
+            Debug.Log("Handeld package " + lastHandledPackage);
         }
     }
 
@@ -32,10 +32,10 @@ public class NetworkServer : MonoBehaviour {
         client = new UdpClient(EndPoint);
         client.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
         client.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, true);
-        Recive();
+        Receive();
     }
 
-    public void Recive()
+    public void Receive()
     {
         client.BeginReceive(new System.AsyncCallback(ReceiveData), null);
     }
@@ -44,9 +44,9 @@ public class NetworkServer : MonoBehaviour {
         try
         {
             var buffer = client.EndReceive(result, ref EndPoint);
-            lastRecivedPackage = Encoding.UTF8.GetString(buffer);
+            lastReceivedPackage = Encoding.UTF8.GetString(buffer);
             packageCount += 1;
-            Recive();
+            Receive();
         }
         catch (System.ObjectDisposedException)
         {
