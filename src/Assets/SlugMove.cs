@@ -236,11 +236,11 @@ public class SlugMove : MonoBehaviour {
         //now rotate old forward to align with new forward
         oldForward = gimbalCorrection * oldForward;
         //find a forward vector on the surface
-        Vector3 projOriginaFV = oldForward - Vector3.Project(oldForward, toVector);
+        Vector3 projOriginalFV = oldForward - Vector3.Project(oldForward, toVector);
         Vector3 projNewFV = newForward - Vector3.Project(newForward, toVector);
 
         //rotate the first forward vector to match the second one
-        Quaternion SurfaceAlignment = Quaternion.FromToRotation(projOriginaFV, projNewFV);
+        Quaternion SurfaceAlignment = Quaternion.FromToRotation(projOriginalFV, projNewFV);
 
         bAimQ[0] = SurfaceAlignment * gimbalCorrection;
 
@@ -307,7 +307,7 @@ public class SlugMove : MonoBehaviour {
             GameObject.Instantiate(slime, bones[SlimeEmitterBone].transform.position + 0.01f * upVec, bones[SlimeEmitterBone].transform.rotation * Quaternion.Euler(0, 0, 90));
             slimeTime = 0;
         }
-        AdjustStrech();
+        AdjustStretch();
     }
 
     /// <summary>
@@ -323,7 +323,7 @@ public class SlugMove : MonoBehaviour {
             );
         }
         MoveLine(bones, boneAim, boneAimQ);
-        AdjustStrech();
+        AdjustStretch();
     }
     
     /// <summary>
@@ -343,7 +343,7 @@ public class SlugMove : MonoBehaviour {
             );
         }
         MoveLine(bones, boneAim, boneAimQ);
-        AdjustStrech();
+        AdjustStretch();
     }
 
     public void Escalate(float delta)
@@ -368,10 +368,10 @@ public class SlugMove : MonoBehaviour {
         }
 
         MoveLine(bones, boneAim, boneAimQ);
-        AdjustStrech();
+        AdjustStretch();
     }
 
-    void AdjustStrech()
+    void AdjustStretch()
     {
         for (int i = 0; i != scaleBackup.Length; i++)
         {
