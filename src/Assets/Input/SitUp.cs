@@ -45,7 +45,7 @@ public class SitUp : MonoBehaviour
     bool pushing = true;
     float toMove;
 
-    bool evaluationInitalized;
+    bool evaluationInitialized;
     public float evaluationInterval;
     public float movementThreshold;
     public float sideMoveThreshold;
@@ -146,7 +146,7 @@ public class SitUp : MonoBehaviour
 
             IntervalDiff = Avg - LastAvg;
             LastAvg = Avg;
-            if (evaluationInitalized)
+            if (evaluationInitialized)
             {
                 if (Mathf.Sign(IntervalDiff.y) == Mathf.Sign(IntervalDiff.z) && LastAvg.y >= -1f && LastAvg.y <= 0f && LastAvg.z >= 0.5f && LastAvg.z <= 1f && Mathf.Abs(IntervalDiff.y) > movementThreshold && Mathf.Abs(IntervalDiff.z) > movementThreshold)
                 {
@@ -190,7 +190,7 @@ public class SitUp : MonoBehaviour
             }
             else
             {
-                evaluationInitalized = true;
+                evaluationInitialized = true;
             }
             dataRecord.Clear();
         }

@@ -17,7 +17,7 @@ public class SitUpInput : MonoBehaviour
     private float lastMove;
     private float toMove;
 
-    private bool evaluationInitalized;
+    private bool evaluationInitialized;
     public float evaluationInterval;
     public float movementThreshold;
     public float sideMoveThreshold;
@@ -56,7 +56,7 @@ public class SitUpInput : MonoBehaviour
 
             IntervalDiff = Avg - LastAvg;
             LastAvg = Avg;
-            if (evaluationInitalized)
+            if (evaluationInitialized)
             {
                 float newValue = 0f;
                 if (Mathf.Sign(IntervalDiff.y) == Mathf.Sign(IntervalDiff.z) && LastAvg.y >= -1f && LastAvg.y <= 0f && LastAvg.z >= 0.5f && LastAvg.z <= 1f && Mathf.Abs(IntervalDiff.y) > movementThreshold && Mathf.Abs(IntervalDiff.z) > movementThreshold)
@@ -94,7 +94,7 @@ public class SitUpInput : MonoBehaviour
             }
             else
             {
-                evaluationInitalized = true;
+                evaluationInitialized = true;
             }
             dataRecord.Clear();
         }
