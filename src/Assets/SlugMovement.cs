@@ -123,7 +123,7 @@ public class BoneChain{
 		}
 	}
 	
-	public float tipPathPositions{
+	public float tipPathPosition{
 		get{
 			return pathPositions[0];
 		}
@@ -135,10 +135,10 @@ public class BoneChain{
 	
 	public void RelaxPositions(float delta){
 		for(int i = 1; i != pathPositions.Length; i++)
-			pathPositions[i] = Mathf.MoveTowards(pathPositions[i], tipPathPositions - i, delta);
+			pathPositions[i] = Mathf.MoveTowards(pathPositions[i], tipPathPosition - i, delta);
 	}
 	
-	public void ForwardRelexPositions(float delta){
+	public void ForwardRelaxPositions(float delta){
 		for(int i = pathPositions.Length - 2; i >= 0; i--)
 			pathPositions[i] = Mathf.MoveTowards(pathPositions[i], pathPositions[i + 1] + 1, delta);
 	}
@@ -309,8 +309,8 @@ public class SlugMovement : MonoBehaviour {
 	/// no further ahead of the tail than the path remembers.
 	/// </summary>
 	public void Escalate(float delta){
-		chain.MoveTip(Mathf.Min(delta, chain.pathPositions[bones.Length - 1] + path.positions.Length - 2 - chain.tipPathPositions));
-		while(chain.tipPathPositions > path.length - 1)
+		chain.MoveTip(Mathf.Min(delta, chain.pathPositions[bones.Length - 1] + path.positions.Length - 2 - chain.tipPathPosition));
+		while(chain.tipPathPosition > path.length - 1)
 			AddPathPoint();
 		chain.ApplyBonesToPath(path);
 	}
@@ -322,7 +322,7 @@ public class SlugMovement : MonoBehaviour {
 		if(holdHead)
 			chain.RelaxPositions(delta);
 		else
-			chain.ForwardRelexPositions(delta);
+			chain.ForwardRelaxPositions(delta);
 		chain.ApplyBonesToPath(path);
 	}
 	
