@@ -35,7 +35,7 @@ public class SlimeManager : MonoBehaviour {
 		Instance = this;
 		Vector3 pos = (-4000 * Vector3.up);
 		for(int i = 0; i != initCount; i++)
-			pool.Add((GameObject)GameObject.Instantiate(slimePrefab, pos, Quaternion.identity, transform));
+			pool.Add(GameObject.Instantiate(slimePrefab, pos, Quaternion.identity, transform));
 		_lastSlime.p = pos;
 		_lastSlime.r = Quaternion.identity;
 	}
@@ -44,6 +44,6 @@ public class SlimeManager : MonoBehaviour {
 		_lastSlime.i = nextObject;
 		_lastSlime.p = pool[nextObject].transform.position = position;
 		_lastSlime.r = pool[nextObject].transform.rotation = Quaternion.LookRotation(normal) * slimePrefab.transform.localRotation;
-		nextObject = (nextObject += 1) % initCount;
+		nextObject = (nextObject + 1) % initCount;
 	}
 }

@@ -38,6 +38,6 @@ public class NetworkClient : MonoBehaviour
     {
         var json = JsonUtility.ToJson(slugMovement.state);
         var buffer = System.Text.Encoding.UTF8.GetBytes(json);
-        int len = client.Send(buffer, buffer.Length, endPoint);
+        client.Send(buffer, buffer.Length, endPoint);
     }
 }
